@@ -9,6 +9,7 @@ using System.ComponentModel;
 using Microsoft.Win32;
 using System.Threading;
 using BigMail;
+using BigMailCmn;
 
 namespace BigMailWin
 {

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.IO;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using Office = Microsoft.Office.Interop.Outlook;
+using BigMailCmn;
 
 namespace BigMail
 {

@@ -6,7 +6,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
-using MisaBex.Logical;
+using CyberMint.Logical;
 
 namespace BigMail
 {

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using System.Diagnostics;
 
 using BigMailCmn;
-using MisaBex.Crypto;
+using CyberMint.Crypto;
 using ContextMenuHandler;
 using ContextMenuHandler.Shell;
 

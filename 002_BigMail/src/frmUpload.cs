@@ -20,6 +20,13 @@ namespace BigMail
 		/// </summary>
 		private System.ComponentModel.Container components = null;
 
+		private BigMailCmn.Globals gVar;
+
+		/// <summary>
+		/// True once UploadAndMail has sent the mail.
+		/// </summary>
+		public bool Finished;
+
 		public frmUpload()
 		{
 			//
@@ -27,6 +34,11 @@ namespace BigMail
 			//
 			InitializeComponent();
 
+		}
+
+		public frmUpload(BigMailCmn.Globals GV) : this()
+		{
+			gVar = GV;
 		}
 
 		/// <summary>
@@ -108,6 +120,11 @@ namespace BigMail
 		private void frmUpload_Load(object sender, System.EventArgs e)
 		{
 
+		}
+
+		public void UploadAndMail(string fileName, string encryption, string password, string expiry, string to, string subject, string body)
+		{
+			throw new NotImplementedException();
 		}
 
 		private void btnHide_Click(object sender, System.EventArgs e)

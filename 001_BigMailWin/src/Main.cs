@@ -1,0 +1,13 @@
+using System;
+
+namespace BigMailWin
+{
+	public class BigMailWinMain
+	{
+		[STAThread]
+		public static void Main(string[] args)
+		{
+			throw new NotImplementedException();
+		}
+	}
+}
