@@ -306,6 +306,8 @@ namespace BigMail
             {
                 // Only the file name is kept. It is joined to TempDir by plain concatenation, so
                 // TempDir must end with a separator; for example "C:\Temp\" + "a.doc".
+                if (!Directory.Exists(gVar.TempDir))
+                    Directory.CreateDirectory(gVar.TempDir);
                 string fileName = Path.GetFileName(attachment.FileName);
                 filePath = gVar.TempDir + fileName;
                 attachment.SaveAsFile(filePath);

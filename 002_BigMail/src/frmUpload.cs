@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Security.Cryptography;
+using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace BigMail
 {
@@ -122,9 +123,30 @@ namespace BigMail
 
 		}
 
+		/// <summary>
+		/// Sends the file in TempDir with BIGMAIL in a new mail to the recipients, and sends the
+		/// mail. Any failure is thrown with its message.
+		/// </summary>
 		public void UploadAndMail(string fileName, string encryption, string password, string expiry, string to, string subject, string body)
 		{
-			throw new NotImplementedException();
+			try
+			{
+				Outlook.Application app = new Outlook.Application();
+				Outlook.MailItem mail = (Outlook.MailItem)app.CreateItem(Outlook.OlItemType.olMailItem);
+				mail.To = to;
+				mail.Subject = subject;
+				mail.Body = body;
+				Outlook.Attachment attachment = mail.Attachments.Add(gVar.TempDir + fileName, Type.Missing, Type.Missing, Type.Missing);
+				lblStatus.Text = "Your file is being uploaded...";
+				Application.DoEvents();
+				new BigMailCmn.CmnUpload(gVar).UploadAttachment(app, mail, attachment, encryption, password, expiry);
+				mail.Send();
+				Finished = true;
+			}
+			finally
+			{
+				this.Close();
+			}
 		}
 
 		private void btnHide_Click(object sender, System.EventArgs e)
