@@ -92,7 +92,7 @@ namespace ContextMenuHandler
 			CMINVOKECOMMANDINFO info = (CMINVOKECOMMANDINFO)Marshal.PtrToStructure(pici, typeof(CMINVOKECOMMANDINFO));
 			if ((info.lpVerb.ToInt64() >> 16) != 0 || (info.lpVerb.ToInt64() & 0xFFFF) != 0)
 				return;
-			string program = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "BigMailWin.exe");
+			string program = Path.Combine(Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath), "BigMailWin.exe");
 			Process.Start(program, "\"" + fileName + "\"");
 		}
 

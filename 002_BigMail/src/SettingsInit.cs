@@ -44,7 +44,6 @@ namespace BigMailCmn
 			if (isAbsent(gVar.InfoBigMail)) gVar.InfoBigMail = "True";
 			if (isAbsent(s.getSetting("Resume"))) gVar.Resume = true;
 			if (isAbsent(gVar.ShellExtension)) gVar.ShellExtension = "True";
-			if (isAbsent(gVar.Compress)) gVar.Compress = "True";
 
 			// Options no default button sets
 			if (isAbsent(gVar.AutoUpdate)) gVar.AutoUpdate = "False";
@@ -61,6 +60,9 @@ namespace BigMailCmn
 				gVar.Registered = "Licensed";
 			else
 				gVar.Registered = "Freeware";
+
+			// As the settings window saves it: only a licensed copy compresses.
+			if (isAbsent(gVar.Compress)) gVar.Compress = (gVar.Registered == "Licensed").ToString();
 		}
 
 		/// <summary>

@@ -353,6 +353,7 @@ namespace BigMail
 							{
 								using (StreamWriter SW =  File.CreateText(TempFile))
 								{
+									SW.NewLine = "\r\n";
 									// The first line of the user file is a header holding the
 									// account expiry after its last ';'. It is copied unchanged,
 									// so only the data lines below it follow the grid rows.

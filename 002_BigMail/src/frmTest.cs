@@ -80,6 +80,7 @@ namespace BigMail
 			string localFile = gVar.TempDir + remoteFile;
 			string backFile = gVar.TempDir + "bigmail_test_back.txt";
 			string step = "Connecting to " + server;
+			bool connected = false;
 			try
 			{
 				if (record == null)
@@ -91,6 +92,7 @@ namespace BigMail
 				step = "Uploading a test file";
 				show(step);
 				CmnUpload.Transfer(gVar, record, true, localFile, remoteFile, remoteFile);
+				connected = true;
 				lstSteps.Items[0] = "Connecting to " + server + ": OK";
 				lstSteps.Items[1] = step + ": OK";
 				step = "Downloading the test file";
@@ -108,7 +110,7 @@ namespace BigMail
 			}
 			catch (Exception ex)
 			{
-				if (lstSteps.Items.Count < 2)
+				if (!connected)
 					lstSteps.Items[0] = "Cannot connect to " + server + ": " + ex.Message;
 				else
 					lstSteps.Items[lstSteps.Items.Count - 1] = step + ": failed, " + ex.Message;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -17,10 +18,20 @@ namespace BigMail.Tests
 		public static DialogResult Answer = DialogResult.OK;
 		private static Timer timer;
 
-		/// <summary>A fresh BigMail registry key, no messages, and a watcher on this thread.</summary>
+		/// <summary>
+		/// A fresh BigMail registry key, an empty mailbox, no user lists on the server, no
+		/// messages, and a watcher on this thread.
+		/// </summary>
 		public static void Reset()
 		{
 			Registry.CurrentUser.DeleteSubKeyTree(@"Software\BigMail", false);
+			string mailbox = Environment.GetEnvironmentVariable("BIGMAIL_MAILBOX");
+			if (Directory.Exists(mailbox))
+				Directory.Delete(mailbox, true);
+			string users = Path.Combine(Environment.GetEnvironmentVariable("BIGMAIL_SERVER_ROOT") ?? "", "users");
+			if (Directory.Exists(users))
+				foreach (string file in Directory.GetFiles(users))
+					File.Delete(file);
 			Messages.Clear();
 			Answer = DialogResult.OK;
 			if (timer != null)
