@@ -50,7 +50,24 @@ namespace BigMailCmn.Http
 				{
 					request.AddRange(offset);
 				}
-				using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+				HttpWebResponse answer;
+				try
+				{
+					answer = (HttpWebResponse)request.GetResponse();
+				}
+				catch (WebException ex)
+				{
+					// A local file as long as the remote one has nothing left to resume: the
+					// file is fetched whole.
+					HttpWebResponse refused = ex.Response as HttpWebResponse;
+					if (offset == 0 || refused == null || (int)refused.StatusCode != 416)
+					{
+						throw;
+					}
+					request = createRequest(page, "?file=" + Uri.EscapeDataString(remoteFile));
+					answer = (HttpWebResponse)request.GetResponse();
+				}
+				using (HttpWebResponse response = answer)
 				{
 					message = (int)response.StatusCode;
 					if (response.StatusCode != HttpStatusCode.PartialContent)

@@ -149,6 +149,11 @@ namespace BigMail.Tests
 			Assert.Equal(206, message);
 			Assert.Equal("Done", hw.Status);
 			AssertResumed(data, 65537, copy);
+
+			// A local copy already as long as the remote file is fetched whole again.
+			File.WriteAllBytes(copy, new byte[200000]);
+			Assert.True(hw.Download(Page, remote, copy, true, false, "", out message));
+			Assert.Equal(data, File.ReadAllBytes(copy));
 		}
 
 		[Fact]
