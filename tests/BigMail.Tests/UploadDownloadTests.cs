@@ -104,5 +104,23 @@ namespace BigMail.Tests
 			Assert.Equal(1, mail.Attachments.Count);
 			Assert.False(Directory.Exists(mailbox) && Directory.GetDirectories(mailbox).Length > 1);
 		}
+
+		[Fact]
+		public void ReceiveWindowNeedsNoPasswordForNoneAndDownloadNeedsReattachOrSave()
+		{
+			Outlook.MailItem mail = Send("e.txt", 100, "None", new string[17]);
+			string bmcPath = g.TempDir + "e.txt.bmc";
+			mail.Attachments[1].SaveAsFile(bmcPath);
+			g.MailItem = mail;
+			g.Attachment = mail.Attachments[1];
+			frmReceive receive = new frmReceive(bmcPath, (string)Ui.Call(new Connect(), "isBmc", bmcPath), g);
+			receive.Show();
+			Assert.False(Ui.Get<System.Windows.Forms.TextBox>(receive, "txtPass").Enabled);
+			System.Windows.Forms.Button download = Ui.Get<System.Windows.Forms.Button>(receive, "btnDownload");
+			Ui.Get<System.Windows.Forms.CheckBox>(receive, "chkReattach").Checked = false;
+			Assert.False(download.Enabled);
+			Ui.Get<System.Windows.Forms.CheckBox>(receive, "chkSave").Checked = true;
+			Assert.True(download.Enabled);
+		}
 	}
 }
