@@ -320,9 +320,6 @@ namespace BigMail
                 {
                     if (ticks == 0 || startTime - ticks > 50)
                     {
-                        if (!Directory.Exists(gVar.TempDir))
-                            Directory.CreateDirectory(gVar.TempDir);
-
                         // "None" turns the offer off, and "All" offers it for every attachment.
                         // Otherwise the size in whole KiB must exceed Threshold. For example, with
                         // Threshold "500", a 614400-byte file gives 600 and is offered, while

@@ -45,7 +45,8 @@ namespace BigMailCmn.Http
 				{
 					offset = new FileInfo(wireFile).Length;
 				}
-				request = createRequest(page, "?file=" + Uri.EscapeDataString(remoteFile));
+				string query = "?file=" + Uri.EscapeDataString(remoteFile);
+				request = createRequest(page, query);
 				if (offset > 0)
 				{
 					request.AddRange(offset);
@@ -64,7 +65,7 @@ namespace BigMailCmn.Http
 					{
 						throw;
 					}
-					request = createRequest(page, "?file=" + Uri.EscapeDataString(remoteFile));
+					request = createRequest(page, query);
 					answer = (HttpWebResponse)request.GetResponse();
 				}
 				using (HttpWebResponse response = answer)
