@@ -271,10 +271,13 @@ namespace BigMail
                 // references cleared above.
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
+                // Each Outlook that shows a main window is asked to close it, as a user would, so
+                // it can save its work and end by itself; none is terminated.
                 Process[] processes = Process.GetProcessesByName("OUTLOOK");
                 foreach (Process instances in processes)
                 {
-                    instances.Kill();
+                    if (instances.MainWindowHandle != IntPtr.Zero)
+                        instances.CloseMainWindow();
                 }
             }
             catch (Exception)

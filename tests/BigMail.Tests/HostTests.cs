@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Windows.Forms;
 using BigMailCmn;
 using OutlookHost;
@@ -151,9 +153,14 @@ namespace BigMail.Tests
 			HostForm host = StartHost();
 			object connect = host.AddIn.Object;
 			Assert.NotNull(Button(host));
+			string outlook = Path.Combine(Path.GetTempPath(), "OUTLOOK");
+			File.Copy("/bin/sleep", outlook, true);
+			Process other = Process.Start(outlook, "30");
 			host.Close();
 			Assert.Null(Button(host));
 			Assert.Null(Ui.Get<Globals>(connect, "gVar"));
+			Assert.False(other.WaitForExit(1000));
+			other.Kill();
 		}
 	}
 }
