@@ -50,6 +50,8 @@ namespace BigMailCmn
 			if (isAbsent(s.getSetting("Splash"))) gVar.Splash = true;
 			if (isAbsent(gVar.Notify)) gVar.Notify = "False";
 			if (isAbsent(gVar.TempDir)) gVar.TempDir = Path.Combine(Path.GetTempPath(), "BigMail") + Path.DirectorySeparatorChar;
+			// The folder an installer would make: the user list and updates are downloaded into it.
+			Directory.CreateDirectory(gVar.TempDir);
 
 			// An email alone is the freeware registration; a licence code counts only when the
 			// licence server confirms it.

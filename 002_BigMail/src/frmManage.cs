@@ -317,10 +317,13 @@ namespace BigMail
 
 		private void btnDelete_Click(object sender, System.EventArgs e)
 		{
+			// Deleting guards against re-entry. The polling loops below call DoEvents, so the
+			// button and the form's Closing event can fire while a delete is still running; a
+			// click then leaves the flag to the running delete.
+			if (Deleting)
+				return;
 			try
 			{
-				// Deleting guards against re-entry. The polling loops below call DoEvents, so the
-				// button and the form's Closing event can fire while a delete is still running.
 				if (!Deleting)
 				{
 					bool Found = false;
@@ -359,21 +362,24 @@ namespace BigMail
 									// so only the data lines below it follow the grid rows.
 									SW.WriteLine(SR.ReadLine());
 
-									// This walk assumes the grid rows are in the same order as the
-									// data lines of the user file, one line per row. Each ticked
-									// row drops its line, and each unticked row copies its line
-									// across.
+									// The grid leaves out lines it cannot read, so lines are matched
+									// to rows by their remote file, the third field. Each ticked
+									// row's line is dropped, and every other line is copied across.
 									foreach(DataRow row in FileTable.Rows)
 									{
 										object[] MyRow = row.ItemArray;
 										if (bool.Parse(MyRow[0].ToString()))
 										{
-											SR.ReadLine();
 											FilesToDelete.Add(MyRow[6]);
 										}
-										else
+									}
+									string Line;
+									while ((Line = SR.ReadLine()) != null)
+									{
+										string[] Fields = Line.Split(';');
+										if (Fields.Length < 3 || !FilesToDelete.Contains(Fields[2]))
 										{
-											SW.WriteLine(SR.ReadLine());
+											SW.WriteLine(Line);
 										}
 									}
 							
@@ -567,6 +573,10 @@ namespace BigMail
 							if (!Result)
 							{
 								throw new Exception("Could not upload user file");
+							}
+							if (NoGo.Count > 0)
+							{
+								MessageBox.Show("Could not delete from the server:\r\n" + String.Join("\r\n", (string[])NoGo.ToArray(typeof(string))), "BIGMAIL");
 							}
 							#endregion
 
@@ -800,7 +810,7 @@ namespace BigMail
 				{
 					// Only the HTTP wrapper's status is checked to tell a connection failure apart
 					// from a missing user record. Any other failure is reported as no record.
-					if (HW != null && HW.Status == "Could not establish connection")
+					if (ServerDetails[12] == "http" && HW != null && HW.Status == "Could not establish connection")
 					{
 						MessageBox.Show("Could not establish connection");
 					}

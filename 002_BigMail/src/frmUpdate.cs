@@ -402,6 +402,9 @@ namespace BigMail
 								catch(Exception ex)
 								{
 									string strError = ex.Message;
+									strCurrentStatus = "Error starting the installation: " + strError;
+									lblStatus.Text = strCurrentStatus;
+									switchControls(strCurrentStatus);
 								}
 							}
 							else

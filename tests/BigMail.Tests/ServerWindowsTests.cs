@@ -21,9 +21,11 @@ namespace BigMail.Tests
 			Ui.Reset();
 			HostTests.RegisterFreeware();
 			g = new Globals();
+			string temp = Path.Combine(Path.GetTempPath(), "BigMail");
+			if (Directory.Exists(temp))
+				Directory.Delete(temp, true);
 			new SettingsInit().Initialise(g);
 			g.BigmailVersion = "1.0.0.0";
-			Directory.CreateDirectory(g.TempDir);
 		}
 
 		public void Dispose() { Ui.CloseAll(); }
@@ -63,6 +65,7 @@ namespace BigMail.Tests
 			File.WriteAllText(Path.Combine(root, "users/user@example.com.txt"),
 				"BIGMAIL;user@example.com;2026-12-01\r\n" +
 				"2026-12-01;2;f1.dat;one.doc;None;2048;\r\n" +
+				"2026-12-02;Never;fx.dat;bad.doc;None;unknown;\r\n" +
 				"2026-12-02;Never;f2.dat;two.zip;DES;10240;\r\n");
 			foreach (string f in new string[] { "f1.dat", "f1.bmc", "f2.dat", "f2.bmc" })
 				File.WriteAllText(Path.Combine(root, f), f);
@@ -78,11 +81,29 @@ namespace BigMail.Tests
 
 			files.Rows[0][0] = true;
 			Ui.Answer = DialogResult.Yes;
+			// A second click while the delete runs leaves it marked as running.
+			bool stillDeleting = false;
+			Timer again = new Timer();
+			again.Interval = 1;
+			again.Tick += delegate
+			{
+				if (Ui.Get<bool>(manage, "Deleting"))
+				{
+					again.Stop();
+					Ui.Click(manage, "btnDelete_Click");
+					stillDeleting = Ui.Get<bool>(manage, "Deleting");
+				}
+			};
+			again.Start();
 			Ui.Click(manage, "btnDelete_Click");
+			Assert.True(stillDeleting);
 			Assert.False(File.Exists(Path.Combine(root, "f1.dat")) || File.Exists(Path.Combine(root, "f1.bmc")));
 			Assert.True(File.Exists(Path.Combine(root, "f2.bmc")));
 			Assert.Equal(1, files.Rows.Count);
-			Assert.DoesNotContain("f1.dat", File.ReadAllText(Path.Combine(root, "users/user@example.com.txt")));
+			string list = File.ReadAllText(Path.Combine(root, "users/user@example.com.txt"));
+			Assert.DoesNotContain("f1.dat", list);
+			Assert.Contains("fx.dat", list);
+			Assert.Contains("f2.dat", list);
 
 			File.Delete(Path.Combine(root, "users/user@example.com.txt"));
 			Ui.Call(manage, "updateGrid");
@@ -120,7 +141,7 @@ namespace BigMail.Tests
 			Assert.True(new FileInfo(g.TempDir + "BigMailSetup.msi").Length < msi.Length);
 
 			Ui.Click(update, "btnResume_Click");
-			Assert.Equal("Silent installation has commenced", Ui.Get<Label>(update, "lblStatus").Text);
+			Assert.StartsWith("Error starting the installation", Ui.Get<Label>(update, "lblStatus").Text);
 			Assert.Equal(msi, File.ReadAllBytes(g.TempDir + "BigMailSetup.msi"));
 			Assert.Contains("There is an update available for BIGMAIL.\r\nDo you wish to download and install it now?", Ui.Messages);
 		}
