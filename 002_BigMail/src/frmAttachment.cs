@@ -340,11 +340,11 @@ namespace BigMail
 
 		private void btnAttach_Click(object sender, System.EventArgs e)
 		{
+			frmUpload Ld = null;
 			try
 			{
 				if (!chkDisabled.Checked)
 				{
-					frmUpload Ld;
 					using (new EnableThemingInScope(true))
 					{
 						Ld = new frmUpload();
@@ -396,6 +396,10 @@ namespace BigMail
 			}
 			catch (System.Exception Ex)
 			{
+				if (Ld != null)
+				{
+					Ld.Close();
+				}
 				MessageBox.Show(Ex.Message);
 				this.Close();
 			}
@@ -420,8 +424,10 @@ namespace BigMail
 				
 				this.Close();
 			}
-			catch
-			{}
+			catch (System.Exception Ex)
+			{
+				MessageBox.Show(Ex.Message);
+			}
 		}
 
 		private void btnSettings_Click(object sender, System.EventArgs e)

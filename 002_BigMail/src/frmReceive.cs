@@ -416,13 +416,13 @@ namespace BigMail
 		// When this button is pressed it must do everything.
 		private void btnDownload_Click(object sender, System.EventArgs e)
 		{
+			frmDownload dLoader = null;
 			try
 			{
 				try
 				{
                     // Display frmDownload
 
-					frmDownload dLoader;
 					using (new EnableThemingInScope(true))
 					{
 					dLoader = new frmDownload();
@@ -460,12 +460,13 @@ namespace BigMail
 						this.chkBmc.Checked, 
 						this.chkNotify.Checked, 
 						BmcPath);
-                    // If the download throws, this line is skipped and the progress window is not
-                    // closed here.
+                    // If the download throws, the catch below closes the progress window.
                     dLoader.Close();
 				}
 				catch(Exception ex)
 				{
+					if (dLoader != null)
+						dLoader.Close();
 					MessageBox.Show(ex.Message);
 				}
 			}

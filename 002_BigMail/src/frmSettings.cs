@@ -919,6 +919,20 @@ namespace BigMail
                 {
                     if (radFtp.Checked)
                     {
+                        // The port is only checked for being an integer; the parsed value is not
+                        // kept, and the text itself is stored. A negative or out-of-range number
+                        // such as 70000 passes. Text like "21a" raises "Port must be an integer",
+                        // which stops the save before any other field is written to gVar.
+                        try
+                        {
+                            int i = int.Parse(txtPort.Text);
+                            gVar.FtpPort = txtPort.Text;
+                        }
+                        catch (FormatException)
+                        {
+                            throw new FormatException("Port must be an integer");
+                        }
+
                         gVar.ServerType = "ftp";
                         gVar.Server = cmbServer.Text;
                         gVar.FtpPassive = chkPassive.Checked.ToString();
@@ -939,21 +953,6 @@ namespace BigMail
                         {
                             gVar.FtpUsernameA = txtUser.Text;
                             gVar.FtpPasswordA = txtPass.Text;
-                        }
-
-                        // The port is only checked for being an integer; the parsed value is not
-                        // kept, and the text itself is stored. A negative or out-of-range number
-                        // such as 70000 passes. Text like "21a" raises "Port must be an integer",
-                        // which stops the save after the fields above have already been written to
-                        // gVar.
-                        try
-                        {
-                            int i = int.Parse(txtPort.Text);
-                            gVar.FtpPort = txtPort.Text;
-                        }
-                        catch (FormatException)
-                        {
-                            throw new FormatException("Port must be an integer");
                         }
 
                         // The directory is normalised to no leading slash and one trailing slash,
@@ -1275,9 +1274,10 @@ namespace BigMail
                     }
                     catch(Exception ex)
                     {
-                        // If the constructor itself throws, dlg is still null and this Close call
-                        // raises NullReferenceException, which the outer catch reports.
-                        dlg.Close();
+                        // If the constructor itself throws, dlg is still null and there is nothing
+                        // to close.
+                        if (dlg != null)
+                            dlg.Close();
                         System.Windows.Forms.MessageBox.Show(ex.Message,"BIGMAIL");
                     }
                 }
@@ -1569,10 +1569,12 @@ namespace BigMail
             try
             {
                 Settings s = new Settings();
-                Process proc = new Process();
-                proc.StartInfo.FileName = s.getDefaultBrowser();
-                proc.StartInfo.Arguments = "http://www.misabex.com/bigmail";
-                proc.Start();
+                using (Process proc = new Process())
+                {
+                    proc.StartInfo.FileName = s.getDefaultBrowser();
+                    proc.StartInfo.Arguments = "http://www.misabex.com/bigmail";
+                    proc.Start();
+                }
             }
             catch
             {
@@ -1583,10 +1585,12 @@ namespace BigMail
         private void lnkGuide_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
             Settings s = new Settings();
-            Process proc = new Process();
-            proc.StartInfo.FileName = s.getDefaultBrowser();
-            proc.StartInfo.Arguments = "http://www.misabex.com/bigmail/guide.htm";
-            proc.Start();
+            using (Process proc = new Process())
+            {
+                proc.StartInfo.FileName = s.getDefaultBrowser();
+                proc.StartInfo.Arguments = "http://www.misabex.com/bigmail/guide.htm";
+                proc.Start();
+            }
         }
 
         #endregion
