@@ -41,6 +41,7 @@ namespace BigMailWin
 		private Globals	gVar;
 		private System.ComponentModel.Container components = null;
 		private String fileName;
+		private System.Threading.Timer tt;
 		private string filePath;
 
 		//Implementation
@@ -382,7 +383,6 @@ namespace BigMailWin
 					numDays.Enabled = true;
 				}
 				chkNotify.Checked = Boolean.Parse(gVar.Notify);
-				System.Threading.Timer tt;
 				tt = new System.Threading.Timer(new TimerCallback(checkUpdate), null, TimeSpan.FromSeconds(2), TimeSpan.FromMilliseconds(-1));
 			}
 				//code to handle errors
@@ -552,9 +552,9 @@ namespace BigMailWin
 			try
 			{
 				//if the file exists, delete it
-				if(File.Exists(gVar.TempDir+gVar.FileName))
+				if(File.Exists(gVar.TempDir+fileName))
 				{
-					File.Delete(gVar.TempDir+gVar.FileName);	
+					File.Delete(gVar.TempDir+fileName);	
 				}
 			}
 			catch
@@ -653,7 +653,7 @@ namespace BigMailWin
 							ff.Show();
 						}
 						this.Visible = false;
-						ff.UploadAndMail(gVar.FileName,cmbEncryption.Text,txtPass.Text,expDays,txtTo.Text,txtSubject.Text,txtBody.Text);
+						ff.UploadAndMail(fileName,cmbEncryption.Text,txtPass.Text,expDays,txtTo.Text,txtSubject.Text,txtBody.Text);
 						if(ff.Finished)
 						{
 							this.Close();
