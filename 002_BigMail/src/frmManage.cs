@@ -399,7 +399,7 @@ namespace BigMail
 
 							bool Result = false;
 
-							switch (gVar.ServerType)
+							switch (ServerDetails[12])
 							{
 								case "ftp" :
 
@@ -516,7 +516,7 @@ namespace BigMail
 
 							txtStatus.Text = "Saving details";
 
-							switch (gVar.ServerType)
+							switch (ServerDetails[12])
 							{
 								case "ftp" :
 									

@@ -434,13 +434,19 @@ namespace BigMail
 					if(chkSave.Checked)
 					{
 						// If the folder dialog is cancelled, savePath stays empty and the download
-						// is still attempted.
+						// is still attempted when the file is to be reattached; otherwise it would
+						// go nowhere, so nothing is downloaded and the mail keeps its .bmc.
 						DialogResult diagResult = folderBrowser.ShowDialog();
 						if(diagResult == DialogResult.OK)
 						{
 							// A trailing backslash is added so the receiver can append the file
 							// name directly.
 							savePath = folderBrowser.SelectedPath + @"\";
+						}
+						else if(!chkReattach.Checked)
+						{
+							dLoader.Close();
+							return;
 						}
 					}
 					// Create a download object

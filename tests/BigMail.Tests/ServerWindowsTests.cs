@@ -105,6 +105,20 @@ namespace BigMail.Tests
 			Assert.Contains("fx.dat", list);
 			Assert.Contains("f2.dat", list);
 
+			// A server of the other type than the active one deletes over its own protocol.
+			ArrayList servers = g.ServerArray;
+			servers.Add(new string[] { "localhost:80/", "", "", "", "", "", "", "", "", "", "", "", "http" });
+			g.ServerArray = servers;
+			manage = new frmManage(g);
+			manage.Show();
+			files = Ui.Get<DataTable>(manage, "FileTable");
+			Assert.True(Ui.WaitFor(delegate { return files.Rows.Count == 1; }, 5000));
+			Ui.Get<ComboBox>(manage, "cmbServer").Text = "localhost:80/";
+			files.Rows[0][0] = true;
+			Ui.Click(manage, "btnDelete_Click");
+			Assert.False(File.Exists(Path.Combine(root, "f2.dat")));
+			Assert.DoesNotContain("f2.dat", File.ReadAllText(Path.Combine(root, "users/user@example.com.txt")));
+
 			File.Delete(Path.Combine(root, "users/user@example.com.txt"));
 			Ui.Call(manage, "updateGrid");
 			Assert.Equal("This server has no record for user@example.com", Ui.Messages[Ui.Messages.Count - 1]);

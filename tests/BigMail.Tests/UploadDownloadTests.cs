@@ -121,6 +121,16 @@ namespace BigMail.Tests
 			Assert.False(download.Enabled);
 			Ui.Get<System.Windows.Forms.CheckBox>(receive, "chkSave").Checked = true;
 			Assert.True(download.Enabled);
+
+			// Saving only, with the folder dialog cancelled, leaves the mail as it was.
+			Ui.Later(500, delegate
+			{
+				foreach (System.Windows.Forms.Form f in Ui.OpenForms())
+					if (f.Modal)
+						f.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			});
+			Ui.Click(receive, "btnDownload_Click");
+			Assert.Equal("e.txt.bmc", mail.Attachments[1].FileName);
 		}
 	}
 }
