@@ -83,18 +83,14 @@ namespace BigMail.Tests
 			Ui.Answer = DialogResult.Yes;
 			// A second click while the delete runs leaves it marked as running.
 			bool stillDeleting = false;
-			Timer again = new Timer();
-			again.Interval = 1;
-			again.Tick += delegate
+			Ui.Get<TextBox>(manage, "txtStatus").TextChanged += delegate
 			{
-				if (Ui.Get<bool>(manage, "Deleting"))
+				if (Ui.Get<bool>(manage, "Deleting") && !stillDeleting)
 				{
-					again.Stop();
 					Ui.Click(manage, "btnDelete_Click");
 					stillDeleting = Ui.Get<bool>(manage, "Deleting");
 				}
 			};
-			again.Start();
 			Ui.Click(manage, "btnDelete_Click");
 			Assert.True(stillDeleting);
 			Assert.False(File.Exists(Path.Combine(root, "f1.dat")) || File.Exists(Path.Combine(root, "f1.bmc")));
