@@ -225,21 +225,13 @@ namespace BigMail
 				#region Set up the grid
 				FileTable = new DataTable("Files");
 
-				DataColumn MySelect = new DataColumn("Select", typeof(bool));
-				DataColumn MyCol1 = new DataColumn("File name");
-				DataColumn MyCol2 = new DataColumn("Date");
-				DataColumn MyCol3 = new DataColumn("Expiry");
-				DataColumn MyCol4 = new DataColumn("Size");
-				DataColumn MyCol5 = new DataColumn("Encryption");
-				DataColumn MyCol6 = new DataColumn("Remote file");
-
-				FileTable.Columns.Add(MySelect);
-				FileTable.Columns.Add(MyCol1);
-				FileTable.Columns.Add(MyCol2);
-				FileTable.Columns.Add(MyCol3);
-				FileTable.Columns.Add(MyCol4);
-				FileTable.Columns.Add(MyCol5);
-				FileTable.Columns.Add(MyCol6);
+				FileTable.Columns.Add("Select", typeof(bool));
+				FileTable.Columns.Add("File name");
+				FileTable.Columns.Add("Date");
+				FileTable.Columns.Add("Expiry");
+				FileTable.Columns.Add("Size");
+				FileTable.Columns.Add("Encryption");
+				FileTable.Columns.Add("Remote file");
 
 				DataSet ds = new DataSet();
 				ds.Tables.Add(FileTable);
@@ -255,50 +247,48 @@ namespace BigMail
 				SelectStyle.ReadOnly = false;
 				TableStyle.GridColumnStyles.Add(SelectStyle);
 
-				DataGridTextBoxColumn Name1Style = new DataGridTextBoxColumn();
-				Name1Style.MappingName = "File name";
-				Name1Style.HeaderText = "File name";
-				Name1Style.Width = 170;
-				Name1Style.ReadOnly = true;
-				TableStyle.GridColumnStyles.Add(Name1Style);
+				DataGridTextBoxColumn FileNameStyle = new DataGridTextBoxColumn();
+				FileNameStyle.MappingName = "File name";
+				FileNameStyle.HeaderText = "File name";
+				FileNameStyle.Width = 170;
+				FileNameStyle.ReadOnly = true;
+				TableStyle.GridColumnStyles.Add(FileNameStyle);
 
-				DataGridTextBoxColumn Name2Style = new DataGridTextBoxColumn();
-				Name2Style.MappingName = "Date";
-				Name2Style.HeaderText = "Date";
-				Name2Style.Width = 70;
-				Name2Style.ReadOnly = true;
-				TableStyle.GridColumnStyles.Add(Name2Style);
-				DataGridTextBoxColumn Name3Style = new DataGridTextBoxColumn();
-				Name3Style.MappingName = "Expiry";
-				Name3Style.HeaderText = "Expiry";
-				Name3Style.Width = 70;
-				Name3Style.ReadOnly = true;
-				TableStyle.GridColumnStyles.Add(Name3Style);
+				DataGridTextBoxColumn DateStyle = new DataGridTextBoxColumn();
+				DateStyle.MappingName = "Date";
+				DateStyle.HeaderText = "Date";
+				DateStyle.Width = 70;
+				DateStyle.ReadOnly = true;
+				TableStyle.GridColumnStyles.Add(DateStyle);
+				DataGridTextBoxColumn ExpiryStyle = new DataGridTextBoxColumn();
+				ExpiryStyle.MappingName = "Expiry";
+				ExpiryStyle.HeaderText = "Expiry";
+				ExpiryStyle.Width = 70;
+				ExpiryStyle.ReadOnly = true;
+				TableStyle.GridColumnStyles.Add(ExpiryStyle);
 
-				DataGridTextBoxColumn Name4Style = new DataGridTextBoxColumn();
-				Name4Style.MappingName = "Size";
-				Name4Style.HeaderText = "Size";
-				Name4Style.Width = 70;
-				Name4Style.ReadOnly = true;
-				TableStyle.GridColumnStyles.Add(Name4Style);
+				DataGridTextBoxColumn SizeStyle = new DataGridTextBoxColumn();
+				SizeStyle.MappingName = "Size";
+				SizeStyle.HeaderText = "Size";
+				SizeStyle.Width = 70;
+				SizeStyle.ReadOnly = true;
+				TableStyle.GridColumnStyles.Add(SizeStyle);
 	
-				DataGridTextBoxColumn Name5Style = new DataGridTextBoxColumn();
-				Name5Style.MappingName = "Encryption";
-				Name5Style.HeaderText = "Encryption";
-				Name5Style.Width = 60;
-				Name5Style.ReadOnly = true;
-				TableStyle.GridColumnStyles.Add(Name5Style);
+				DataGridTextBoxColumn EncryptionStyle = new DataGridTextBoxColumn();
+				EncryptionStyle.MappingName = "Encryption";
+				EncryptionStyle.HeaderText = "Encryption";
+				EncryptionStyle.Width = 60;
+				EncryptionStyle.ReadOnly = true;
+				TableStyle.GridColumnStyles.Add(EncryptionStyle);
 
-				DataGridTextBoxColumn Name6Style = new DataGridTextBoxColumn();
-				Name6Style.MappingName = "Remote file";
-				Name6Style.HeaderText = "Remote file";
-				Name6Style.Width = 168;
-				Name6Style.ReadOnly = true;
-				TableStyle.GridColumnStyles.Add(Name6Style);
+				DataGridTextBoxColumn RemoteFileStyle = new DataGridTextBoxColumn();
+				RemoteFileStyle.MappingName = "Remote file";
+				RemoteFileStyle.HeaderText = "Remote file";
+				RemoteFileStyle.Width = 168;
+				RemoteFileStyle.ReadOnly = true;
+				TableStyle.GridColumnStyles.Add(RemoteFileStyle);
 
 				gridManage.TableStyles.Add(TableStyle);
-
-				DataRow NewRow = FileTable.NewRow();
 
 				// AllowNew is off so the grid shows no blank row for adding entries.
 				FileView = new DataView(FileTable);
@@ -341,9 +331,9 @@ namespace BigMail
 
 					if (Found)
 					{
-						DialogResult ReDo = MessageBox.Show("Are you sure you want to delete the selected files?", "BIGMAIL", MessageBoxButtons.YesNo);
+						DialogResult Answer = MessageBox.Show("Are you sure you want to delete the selected files?", "BIGMAIL", MessageBoxButtons.YesNo);
 
-						if (ReDo == DialogResult.Yes)
+						if (Answer == DialogResult.Yes)
 						{
 							Deleting = true;
 							#region Update user file
@@ -404,16 +394,16 @@ namespace BigMail
 								case "ftp" :
 
 									FW = new BigMailCmn.Ftp.ftpSocketsWrap();
-									BigMailCmn.Ftp.AsyncDelegateFtpDelete DevelD;
+									BigMailCmn.Ftp.AsyncDelegateFtpDelete FtpDelete;
 									
-									DevelD = new BigMailCmn.Ftp.AsyncDelegateFtpDelete(FW.DeleteFile);
+									FtpDelete = new BigMailCmn.Ftp.AsyncDelegateFtpDelete(FW.DeleteFile);
 
 									IAsyncResult PollForCompleteD;
 									int FtpMessageD;
 								
-									foreach(string File in FilesToDelete)
+									foreach(string RemoteFile in FilesToDelete)
 									{
-										PollForCompleteD = DevelD.BeginInvoke(ServerDetails[0], int.Parse(ServerDetails[1]), ServerDetails[6], ServerDetails[5], bool.Parse(ServerDetails[4]), ServerDetails[3] + File, out FtpMessageD, null, null);
+										PollForCompleteD = FtpDelete.BeginInvoke(ServerDetails[0], int.Parse(ServerDetails[1]), ServerDetails[6], ServerDetails[5], bool.Parse(ServerDetails[4]), ServerDetails[3] + RemoteFile, out FtpMessageD, null, null);
 
 										// The delegate runs on a pool thread, and this loop pumps
 										// messages so the dialog stays responsive until the call
@@ -424,20 +414,20 @@ namespace BigMail
 											System.Windows.Forms.Application.DoEvents();
 										}
 
-										Result = DevelD.EndInvoke(out FtpMessageD, PollForCompleteD);
+										Result = FtpDelete.EndInvoke(out FtpMessageD, PollForCompleteD);
 
 										if (!Result)
 										{
-											NoGo.Add(File);
+											NoGo.Add(RemoteFile);
 										}
 
 										// The companion file shares the base name and swaps the
 										// last three characters for "bmc". For example, "abc.zip"
 										// becomes "abc.bmc". A failure on either file is recorded
 										// in NoGo, and the loop goes on to the next file.
-										string BMCFile = File.Substring(0, File.Length - 3) + "bmc";
+										string BMCFile = RemoteFile.Substring(0, RemoteFile.Length - 3) + "bmc";
 
-										PollForCompleteD = DevelD.BeginInvoke(ServerDetails[0], int.Parse(ServerDetails[1]), ServerDetails[6], ServerDetails[5], bool.Parse(ServerDetails[4]), ServerDetails[3] + BMCFile, out FtpMessageD, null, null);
+										PollForCompleteD = FtpDelete.BeginInvoke(ServerDetails[0], int.Parse(ServerDetails[1]), ServerDetails[6], ServerDetails[5], bool.Parse(ServerDetails[4]), ServerDetails[3] + BMCFile, out FtpMessageD, null, null);
 
 										while (!PollForCompleteD.IsCompleted)
 										{
@@ -445,7 +435,7 @@ namespace BigMail
 											System.Windows.Forms.Application.DoEvents();
 										}
 
-										Result = DevelD.EndInvoke(out FtpMessageD, PollForCompleteD);
+										Result = FtpDelete.EndInvoke(out FtpMessageD, PollForCompleteD);
 
 										if (!Result)
 										{
@@ -458,16 +448,16 @@ namespace BigMail
 								case "http" :
 
 									HW = new BigMailCmn.Http.httpWrap();
-									BigMailCmn.Http.AsyncDelegateHttpDelete DevelHD;
+									BigMailCmn.Http.AsyncDelegateHttpDelete HttpDelete;
 									
-									DevelHD = new BigMailCmn.Http.AsyncDelegateHttpDelete(HW.DeleteFile);
+									HttpDelete = new BigMailCmn.Http.AsyncDelegateHttpDelete(HW.DeleteFile);
 
 									IAsyncResult PollForCompleteHD;
 									int HttpMessageD;
 								
-									foreach(string File in FilesToDelete)
+									foreach(string RemoteFile in FilesToDelete)
 									{
-										PollForCompleteHD = DevelHD.BeginInvoke(ServerDetails[0] + gVar.CUploadPage, File, out HttpMessageD, null, null);
+										PollForCompleteHD = HttpDelete.BeginInvoke(ServerDetails[0] + gVar.CUploadPage, RemoteFile, out HttpMessageD, null, null);
 
 										while (!PollForCompleteHD.IsCompleted)
 										{
@@ -475,16 +465,16 @@ namespace BigMail
 											System.Windows.Forms.Application.DoEvents();
 										}
 
-										Result = DevelHD.EndInvoke(out HttpMessageD, PollForCompleteHD);
+										Result = HttpDelete.EndInvoke(out HttpMessageD, PollForCompleteHD);
 
 										if (!Result)
 										{
-											NoGo.Add(File);
+											NoGo.Add(RemoteFile);
 										}
 
-										string BMCFile = File.Substring(0, File.Length - 3) + "bmc";
+										string BMCFile = RemoteFile.Substring(0, RemoteFile.Length - 3) + "bmc";
 
-										PollForCompleteHD = DevelHD.BeginInvoke(ServerDetails[0] + gVar.CUploadPage, BMCFile, out HttpMessageD, null, null);
+										PollForCompleteHD = HttpDelete.BeginInvoke(ServerDetails[0] + gVar.CUploadPage, BMCFile, out HttpMessageD, null, null);
 
 										while (!PollForCompleteHD.IsCompleted)
 										{
@@ -492,7 +482,7 @@ namespace BigMail
 											System.Windows.Forms.Application.DoEvents();
 										}
 
-										Result = DevelHD.EndInvoke(out HttpMessageD, PollForCompleteHD);
+										Result = HttpDelete.EndInvoke(out HttpMessageD, PollForCompleteHD);
 
 										if (!Result)
 										{
@@ -512,17 +502,15 @@ namespace BigMail
 							File.Delete(TempFile);
 
 							#region Upload the new file
-							string NewDetails = LocalPath;
-
 							txtStatus.Text = "Saving details";
 
 							switch (ServerDetails[12])
 							{
 								case "ftp" :
 									
-									BigMailCmn.Ftp.AsyncDelegateFtpUpload DevelU;
+									BigMailCmn.Ftp.AsyncDelegateFtpUpload FtpUpload;
 									FW = new BigMailCmn.Ftp.ftpSocketsWrap();
-									DevelU = new BigMailCmn.Ftp.AsyncDelegateFtpUpload(FW.Upload);
+									FtpUpload = new BigMailCmn.Ftp.AsyncDelegateFtpUpload(FW.Upload);
 
 									// Over FTP the remote path is prefixed with the server's
 									// directory from ServerDetails[3]. Over HTTP it is passed
@@ -532,7 +520,7 @@ namespace BigMail
 									IAsyncResult PollForCompleteU;
 									int FtpMessageU;
 								
-									PollForCompleteU = DevelU.BeginInvoke(ServerDetails[0], int.Parse(ServerDetails[1]), ServerDetails[6], ServerDetails[5], bool.Parse(ServerDetails[4]), NewDetails, TheFile1, false, "", out FtpMessageU, null, null);
+									PollForCompleteU = FtpUpload.BeginInvoke(ServerDetails[0], int.Parse(ServerDetails[1]), ServerDetails[6], ServerDetails[5], bool.Parse(ServerDetails[4]), LocalPath, TheFile1, false, "", out FtpMessageU, null, null);
 
 									while (!PollForCompleteU.IsCompleted)
 									{
@@ -540,22 +528,22 @@ namespace BigMail
 										System.Windows.Forms.Application.DoEvents();
 									}
 
-									Result = DevelU.EndInvoke(out FtpMessageU, PollForCompleteU);
+									Result = FtpUpload.EndInvoke(out FtpMessageU, PollForCompleteU);
 
 									break;
 
 								case "http" :
 									
-									BigMailCmn.Http.AsyncDelegateHttpUpload DevelHU;
+									BigMailCmn.Http.AsyncDelegateHttpUpload HttpUpload;
 									HW = new BigMailCmn.Http.httpWrap();
-									DevelHU = new BigMailCmn.Http.AsyncDelegateHttpUpload(HW.Upload);
+									HttpUpload = new BigMailCmn.Http.AsyncDelegateHttpUpload(HW.Upload);
 
 									string TheFile2 = gVar.CDirUsers + gVar.UsersEmail + ".txt";
 
 									IAsyncResult PollForCompleteHU;
 									int HttpMessageU;
 								
-									PollForCompleteHU = DevelHU.BeginInvoke(ServerDetails[0] + gVar.CUploadPage, NewDetails, TheFile2, false, false, "", out HttpMessageU, null, null);
+									PollForCompleteHU = HttpUpload.BeginInvoke(ServerDetails[0] + gVar.CUploadPage, LocalPath, TheFile2, false, false, "", out HttpMessageU, null, null);
 
 									while (!PollForCompleteHU.IsCompleted)
 									{
@@ -563,7 +551,7 @@ namespace BigMail
 										System.Windows.Forms.Application.DoEvents();
 									}
 
-									Result = DevelHU.EndInvoke(out HttpMessageU, PollForCompleteHU);
+									Result = HttpUpload.EndInvoke(out HttpMessageU, PollForCompleteHU);
 
 									break;
 							}
@@ -668,13 +656,13 @@ namespace BigMail
 				{
 					case "ftp" :
 
-						BigMailCmn.Ftp.AsyncDelegateFtpDownload DevelD;
+						BigMailCmn.Ftp.AsyncDelegateFtpDownload FtpDownload;
 						FW = new BigMailCmn.Ftp.ftpSocketsWrap();
-						DevelD = new BigMailCmn.Ftp.AsyncDelegateFtpDownload(FW.Download);
+						FtpDownload = new BigMailCmn.Ftp.AsyncDelegateFtpDownload(FW.Download);
 
 						DLRemoteFile = ServerDetails[7] + DLRemoteFile;
 
-						PollForComplete = DevelD.BeginInvoke(ServerDetails[0], int.Parse(ServerDetails[1]), ServerDetails[10], ServerDetails[9], bool.Parse(ServerDetails[8]), DLRemoteFile, LocalPath, false, "", out FtpMessage, null, null);
+						PollForComplete = FtpDownload.BeginInvoke(ServerDetails[0], int.Parse(ServerDetails[1]), ServerDetails[10], ServerDetails[9], bool.Parse(ServerDetails[8]), DLRemoteFile, LocalPath, false, "", out FtpMessage, null, null);
 
 						while (!PollForComplete.IsCompleted)
 						{
@@ -682,19 +670,19 @@ namespace BigMail
 							System.Windows.Forms.Application.DoEvents();
 						}
 
-						Result = DevelD.EndInvoke(out FtpMessage, PollForComplete);
+						Result = FtpDownload.EndInvoke(out FtpMessage, PollForComplete);
 
 						break;
 
 					case "http" :
 						
-						BigMailCmn.Http.AsyncDelegateHttpDownload DevelHD;
+						BigMailCmn.Http.AsyncDelegateHttpDownload HttpDownload;
 						HW = new BigMailCmn.Http.httpWrap();
-						DevelHD = new BigMailCmn.Http.AsyncDelegateHttpDownload(HW.Download);
+						HttpDownload = new BigMailCmn.Http.AsyncDelegateHttpDownload(HW.Download);
 
 						int HttpMessage;
 									
-						PollForComplete = DevelHD.BeginInvoke(ServerDetails[0] + gVar.CDownloadPage, DLRemoteFile, LocalPath, false, false, "", out HttpMessage, null, null);
+						PollForComplete = HttpDownload.BeginInvoke(ServerDetails[0] + gVar.CDownloadPage, DLRemoteFile, LocalPath, false, false, "", out HttpMessage, null, null);
 
 						while (!PollForComplete.IsCompleted)
 						{
@@ -702,7 +690,7 @@ namespace BigMail
 							System.Windows.Forms.Application.DoEvents();
 						}
 
-						Result = DevelHD.EndInvoke(out HttpMessage, PollForComplete);
+						Result = HttpDownload.EndInvoke(out HttpMessage, PollForComplete);
 
 						break;
 				}
@@ -876,9 +864,9 @@ namespace BigMail
 		{
 			if (Deleting)
 			{
-				DialogResult ReDo = MessageBox.Show("BIGMAIL is busy deleting files.\r\nDo you wish to close anyway?", "BIGMAIL", MessageBoxButtons.YesNo);
+				DialogResult Answer = MessageBox.Show("BIGMAIL is busy deleting files.\r\nDo you wish to close anyway?", "BIGMAIL", MessageBoxButtons.YesNo);
 
-				if (ReDo == DialogResult.Yes)
+				if (Answer == DialogResult.Yes)
 				{
 					if (FW != null)
 					{
