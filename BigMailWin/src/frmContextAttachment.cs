@@ -41,7 +41,7 @@ namespace BigMailWin
 		private Globals	gVar;
 		private System.ComponentModel.Container components = null;
 		private String fileName;
-		private System.Threading.Timer tt;
+		private System.Threading.Timer updateTimer;
 		private string filePath;
 
 		//Implementation
@@ -383,13 +383,12 @@ namespace BigMailWin
 					numDays.Enabled = true;
 				}
 				chkNotify.Checked = Boolean.Parse(gVar.Notify);
-				tt = new System.Threading.Timer(new TimerCallback(checkUpdate), null, TimeSpan.FromSeconds(2), TimeSpan.FromMilliseconds(-1));
+				updateTimer = new System.Threading.Timer(new TimerCallback(checkUpdate), null, TimeSpan.FromSeconds(2), Timeout.InfiniteTimeSpan);
 			}
 				//code to handle errors
 			catch
 			{
-				ApplicationException aExc = new ApplicationException("Error loading BIGMAIL");
-				MessageBox.Show(aExc.Message,"BIGMAIL");
+				MessageBox.Show("Error loading BIGMAIL","BIGMAIL");
 			}
 		}
 
@@ -451,7 +450,7 @@ namespace BigMailWin
 							expDays = numDays.Value.ToString();
 						}
 						frmUpload ff;
-						using (EnableThemingInScope dangerContext = new EnableThemingInScope(true))
+						using (new EnableThemingInScope(true))
 						{
 							ff = new frmUpload(gVar);
 							ff.CreateControl();
@@ -511,7 +510,7 @@ namespace BigMailWin
 				if(!gVar.SettingsOpen)
 				{
 					frmSettings f1 = null;
-					using (EnableThemingInScope dangerContext = new EnableThemingInScope(true))
+					using (new EnableThemingInScope(true))
 					{
 						f1 = new frmSettings(gVar);
 						f1.CreateControl();
@@ -646,7 +645,7 @@ namespace BigMailWin
 							expDays = numDays.Value.ToString();
 						}
 						frmUpload ff;
-						using (EnableThemingInScope dangerContext = new EnableThemingInScope(true))
+						using (new EnableThemingInScope(true))
 						{
 							ff = new frmUpload(gVar);
 							ff.CreateControl();
@@ -672,8 +671,7 @@ namespace BigMailWin
 			//code to handle errors
 			catch
 			{
-				ApplicationException aExc = new ApplicationException("Error loading BIGMAIL");
-				MessageBox.Show(aExc.Message,"BIGMAIL");
+				MessageBox.Show("Error loading BIGMAIL","BIGMAIL");
 			}
 		}
 	}
