@@ -5,7 +5,6 @@ using System.Threading;
 using System.ComponentModel;
 using System.IO;
 using Outlook = Microsoft.Office.Interop.Outlook;
-using Office = Microsoft.Office.Interop.Outlook;
 using BigMailCmn;
 
 namespace BigMail
@@ -434,12 +433,12 @@ namespace BigMail
 		{
 			if (!varG.SettingsOpen)
 			{
-				frmSettings MDF;
+				frmSettings frm;
 				using (new EnableThemingInScope(true))
 				{
-					MDF = new frmSettings(varG);
-					MDF.CreateControl();
-					MDF.Show();
+					frm = new frmSettings(varG);
+					frm.CreateControl();
+					frm.Show();
 				}
 			}
 			else

@@ -332,7 +332,7 @@ namespace BigMail
 				gVar.MailItem = null;
 				gVar.Attachment = null;
 				// Parse the configuration string to populate the textboxes.
-				Logic txtSplit = new Logic();
+				Logic splitter = new Logic();
 
 				string mailCfg = CfgString;
 				// Fields 4 and 5 are split on ";-;" and every other field on ";", so those two
@@ -354,7 +354,7 @@ namespace BigMail
                             delim = ";-;";
                         }
                     }
-                    config[n] = txtSplit.nextSubString(ref mailCfg, delim); // Populate the array first.
+                    config[n] = splitter.nextSubString(ref mailCfg, delim); // Populate the array first.
 				}
 				// Fields 15 and 16 are forced to "true" or "false" here, so the bool.Parse of
 				// field 15 further down cannot fail on a missing or malformed value.

@@ -31,7 +31,7 @@ namespace BigMail
 		private System.Windows.Forms.Label lblRate;
 		private System.Windows.Forms.PictureBox picError;
 
-		private BigMailCmn.Http.httpWrap HW;		///New http functionality
+		private BigMailCmn.Http.httpWrap HW;
 		private BigMailCmn.Globals gVar;			///Global variable container		
 		private bool hidden;
 		private bool Resuming = false;
@@ -276,17 +276,17 @@ namespace BigMail
 
 				HW = new httpWrap();
 				AsyncDelegateHttpDownload asyncDlg = new AsyncDelegateHttpDownload(HW.Download);
-				int intThreadID;
+				int intHttpMessage;
 				string strDownloadPage = gVar.CBigMailServer + gVar.CDownloadPage;
 				// Initiate the asychronous call.
-				IAsyncResult iAsync = asyncDlg.BeginInvoke(strDownloadPage, gVar.CDirUpdates + gVar.CVersionFile, gVar.TempDir + gVar.CVersionFile, false, false, "",  out intThreadID, null, null); 
+				IAsyncResult iAsync = asyncDlg.BeginInvoke(strDownloadPage, gVar.CDirUpdates + gVar.CVersionFile, gVar.TempDir + gVar.CVersionFile, false, false, "",  out intHttpMessage, null, null); 
 				while (!iAsync.IsCompleted)
 				{
 					Thread.Sleep(1);
 					Application.DoEvents();
 				}
 
-				bool blnDone = asyncDlg.EndInvoke(out intThreadID, iAsync);
+				bool blnDone = asyncDlg.EndInvoke(out intHttpMessage, iAsync);
 
 				if (blnDone)
 				{
@@ -299,14 +299,14 @@ namespace BigMail
 
 					string left = strWebVersion;
 					string right = gVar.BigmailVersion;
-					CyberMint.Logical.Logic TestVersion = new CyberMint.Logical.Logic();
+					CyberMint.Logical.Logic splitter = new CyberMint.Logical.Logic();
 					bool isNewer = false;
 					int[] r = new int[4];
 					int[] l = new int[4];
 					for (int i = 0; i < 4; i++) 
 					{
-						r[i] = int.Parse(TestVersion.nextSubString(ref right,"."));
-						l[i] = int.Parse(TestVersion.nextSubString(ref left,"."));
+						r[i] = int.Parse(splitter.nextSubString(ref right,"."));
+						l[i] = int.Parse(splitter.nextSubString(ref left,"."));
 
 						if (l[i] > r[i])
 						{
@@ -360,7 +360,7 @@ namespace BigMail
 						if (Download)
 						{
 							// Initiate the asychronous call.
-							iAsync = asyncDlg.BeginInvoke(gVar.Server + gVar.CDownloadPage, gVar.CDirUpdates + msiFile, gVar.TempDir + msiFile, doResume, bool.Parse(gVar.Compress), msiFile, out intThreadID, null, null);
+							iAsync = asyncDlg.BeginInvoke(gVar.Server + gVar.CDownloadPage, gVar.CDirUpdates + msiFile, gVar.TempDir + msiFile, doResume, bool.Parse(gVar.Compress), msiFile, out intHttpMessage, null, null);
 							Resuming = false;
 							string strCurrentStatus = "";
 							while (!iAsync.IsCompleted)
@@ -382,7 +382,7 @@ namespace BigMail
 								Application.DoEvents();
 							}
 
-							blnDone = asyncDlg.EndInvoke(out intThreadID, iAsync);
+							blnDone = asyncDlg.EndInvoke(out intHttpMessage, iAsync);
 							strCurrentStatus = HW.Status;
 							lblStatus.Text = strCurrentStatus;
 							switchControls(strCurrentStatus);
@@ -401,8 +401,7 @@ namespace BigMail
 								}
 								catch(Exception ex)
 								{
-									string strError = ex.Message;
-									strCurrentStatus = "Error starting the installation: " + strError;
+									strCurrentStatus = "Error starting the installation: " + ex.Message;
 									lblStatus.Text = strCurrentStatus;
 									switchControls(strCurrentStatus);
 								}
