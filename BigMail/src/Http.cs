@@ -61,7 +61,7 @@ namespace BigMailCmn.Http
 					// A local file as long as the remote one has nothing left to resume: the
 					// file is fetched whole.
 					HttpWebResponse refused = ex.Response as HttpWebResponse;
-					if (offset == 0 || refused == null || (int)refused.StatusCode != 416)
+					if (offset == 0 || refused == null || refused.StatusCode != HttpStatusCode.RequestedRangeNotSatisfiable)
 					{
 						throw;
 					}

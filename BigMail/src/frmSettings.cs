@@ -1524,9 +1524,9 @@ namespace BigMail
                 txtAUser.Text = "anonymous";
                 txtAPass.Text = "bigmail@misabex.com";
             }
-            bool enabled = chkAnonymous.Checked;
-            txtAUser.Enabled = !enabled;
-            txtAPass.Enabled = !enabled;
+            bool anonymous = chkAnonymous.Checked;
+            txtAUser.Enabled = !anonymous;
+            txtAPass.Enabled = !anonymous;
       
         }
 
