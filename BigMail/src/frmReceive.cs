@@ -389,7 +389,7 @@ namespace BigMail
                 // shown as it stands.
                 try
                 {
-                    int dummy = int.Parse(config[7]);
+                    int.Parse(config[7]);
                     myExp = config[7] + " days";
                 }
                 catch (System.FormatException)

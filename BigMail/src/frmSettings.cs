@@ -925,7 +925,7 @@ namespace BigMail
                         // which stops the save before any other field is written to gVar.
                         try
                         {
-                            int i = int.Parse(txtPort.Text);
+                            int.Parse(txtPort.Text);
                             gVar.FtpPort = txtPort.Text;
                         }
                         catch (FormatException)
@@ -1134,7 +1134,7 @@ namespace BigMail
 
                 // The stored threshold must parse as an int and lie within 0..65000, the
                 // NumericUpDown range; otherwise an exception jumps to the catch.
-                numThreshold.Value = (decimal)int.Parse(gVar.Threshold);
+                numThreshold.Value = int.Parse(gVar.Threshold);
                 chkUpdate.Checked = bool.Parse(gVar.AutoUpdate);
                 chkUrlBigMail.Checked = bool.Parse(gVar.InfoBigMail);
                 chkUrlRetrieve.Checked = bool.Parse(gVar.InfoRetrieve);
