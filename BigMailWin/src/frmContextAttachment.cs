@@ -449,16 +449,16 @@ namespace BigMailWin
 						{
 							expDays = numDays.Value.ToString();
 						}
-						frmUpload ff;
+						frmUpload frm;
 						using (new EnableThemingInScope(true))
 						{
-							ff = new frmUpload(gVar);
-							ff.CreateControl();
-							ff.Show();
+							frm = new frmUpload(gVar);
+							frm.CreateControl();
+							frm.Show();
 						}
 						this.Visible = false;
-						ff.UploadAndMail(fileName,cmbEncryption.Text,txtPass.Text,expDays,txtTo.Text,txtSubject.Text,txtBody.Text);
-						if(ff.Finished)
+						frm.UploadAndMail(fileName,cmbEncryption.Text,txtPass.Text,expDays,txtTo.Text,txtSubject.Text,txtBody.Text);
+						if(frm.Finished)
 						{
 							this.Close();
 						}
@@ -509,12 +509,12 @@ namespace BigMailWin
 			{
 				if(!gVar.SettingsOpen)
 				{
-					frmSettings f1 = null;
+					frmSettings frm = null;
 					using (new EnableThemingInScope(true))
 					{
-						f1 = new frmSettings(gVar);
-						f1.CreateControl();
-						f1.ShowDialog();
+						frm = new frmSettings(gVar);
+						frm.CreateControl();
+						frm.ShowDialog();
 					}
 				}
 				else
@@ -595,15 +595,15 @@ namespace BigMailWin
 			{
 				if(Boolean.Parse(gVar.AutoUpdate))
 				{
-					frmUpdate fu = new frmUpdate(gVar);
+					frmUpdate frm = new frmUpdate(gVar);
 					try
 					{
-						fu.runUpdate(true);
+						frm.runUpdate(true);
 					}
 						//code to handle errors
 					catch
 					{
-						fu.Close();
+						frm.Close();
 					}
 				}
 			}
@@ -644,16 +644,16 @@ namespace BigMailWin
 						{
 							expDays = numDays.Value.ToString();
 						}
-						frmUpload ff;
+						frmUpload frm;
 						using (new EnableThemingInScope(true))
 						{
-							ff = new frmUpload(gVar);
-							ff.CreateControl();
-							ff.Show();
+							frm = new frmUpload(gVar);
+							frm.CreateControl();
+							frm.Show();
 						}
 						this.Visible = false;
-						ff.UploadAndMail(fileName,cmbEncryption.Text,txtPass.Text,expDays,txtTo.Text,txtSubject.Text,txtBody.Text);
-						if(ff.Finished)
+						frm.UploadAndMail(fileName,cmbEncryption.Text,txtPass.Text,expDays,txtTo.Text,txtSubject.Text,txtBody.Text);
+						if(frm.Finished)
 						{
 							this.Close();
 						}
